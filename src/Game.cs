@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Scripts.Services;
 using UnityEngine;
 
 public class Game : MonoBehaviour
@@ -685,8 +686,8 @@ public class Game : MonoBehaviour
 
 	    PlayerPrefs.SetInt("HintsUsed", PlayerPrefs.GetInt("HintsUsed") + 1);
 
-	    GameCenterAI.CheckAchievement("Hints10", "HintsUsed", 10, "ACHIEVEMENT_ID_HINTS10");
-	    GameCenterAI.CheckAchievement("Hints30","HintsUsed", 30, "ACHIEVEMENT_ID_HINTS30");
+	    GameCenterAI.CheckAchievement("Hints10", "HintsUsed", 10, GPGSIds.achievement_10_hint);
+	    GameCenterAI.CheckAchievement("Hints30","HintsUsed", 30, GPGSIds.achievement_30_hints);
         } else {
             OnShowStore();
         }
@@ -700,7 +701,7 @@ public class Game : MonoBehaviour
 
         if (Diff == Difficulty.Classic5 && Level == 1 && !PlayerPrefs.HasKey("Tutorialed")) {
             PlayerPrefs.SetInt("Tutorialed", 1);
-            GameCenterAI.CheckAchievement("TutAch", "Tutorialed", 1, "ACHIEVEMENT_ID_TUTORIAL");
+            GameCenterAI.CheckAchievement("TutAch", "Tutorialed", 1, GPGSIds.achievement_basics);
         }
 
         // A level's stored star count is only ever raised, never lowered by a worse replay.
@@ -726,22 +727,21 @@ public class Game : MonoBehaviour
         var starsCount = Map.GetStarsCount(Difficulty.Classic5) + Map.GetStarsCount(Difficulty.Classic6) + Map.GetStarsCount(Difficulty.Classic7);
 
 	    GameCenterAI.onSubmitScore(starsCount);
-        GameCenterAI.CheckAchievement("Stars50",starsCount, 50, "ACHIEVEMENT_ID_STARS50");
-        GameCenterAI.CheckAchievement("Stars100",starsCount, 100, "ACHIEVEMENT_ID_STARS100");
-        // The key is named "Stars200" but the threshold passed is 225.
-        GameCenterAI.CheckAchievement("Stars200",starsCount, 225, "ACHIEVEMENT_ID_STARS225");
+        GameCenterAI.CheckAchievement("Stars50",starsCount, 50, GPGSIds.achievement_50_stars);
+        GameCenterAI.CheckAchievement("Stars100",starsCount, 100, GPGSIds.achievement_100_stars);
+        GameCenterAI.CheckAchievement("Stars200",starsCount, 200, GPGSIds.achievement_200_stars);
 
         if (Level > Map.GetLevelCount(Diff)) {
             if (Diff == Difficulty.Classic5) {
-                GameCenterAI.CheckAchievement(Difficulty.Classic5 + "MasterAch", 1, 1, "ACHIEVEMENT_ID_MASTER5");
+                GameCenterAI.CheckAchievement(Difficulty.Classic5 + "MasterAch", 1, 1, GPGSIds.achievement_5x5_master);
             }
 
             if (Diff == Difficulty.Classic6) {
-                GameCenterAI.CheckAchievement(Difficulty.Classic6 + "MasterAch", 1, 1, "ACHIEVEMENT_ID_MASTER6");
+                GameCenterAI.CheckAchievement(Difficulty.Classic6 + "MasterAch", 1, 1, GPGSIds.achievement_6x6_master);
             }
 
             if (Diff == Difficulty.Classic7) {
-                GameCenterAI.CheckAchievement(Difficulty.Classic7 + "MasterAch", 1, 1, "ACHIEVEMENT_ID_MASTER7");
+                GameCenterAI.CheckAchievement(Difficulty.Classic7 + "MasterAch", 1, 1, GPGSIds.achievement_7x7_master);
             }
         }
 

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using Scripts.Services;
 
 /// <summary>
 /// Title screen. On start it seeds default player prefs, then handles the visit streak, the daily
@@ -116,7 +117,7 @@ public class Menu : MonoBehaviour {
             {
                 PlayerPrefs.SetInt("LastVisitCount", PlayerPrefs.GetInt("LastVisitCount")+1);
 
-                GameCenterAI.CheckAchievement("FanAch", "LastVisitCount", 5, "FAN_ACHIEVEMENT_ID");
+                GameCenterAI.CheckAchievement("FanAch", "LastVisitCount", 5, GPGSIds.achievement_fan);
             }
 
             PlayerPrefs.SetString("LastVisit", System.DateTime.Now.ToShortDateString());
@@ -306,7 +307,7 @@ public class Menu : MonoBehaviour {
         if(!PlayerPrefs.HasKey("CreditsSeen"))
         {
             PlayerPrefs.SetInt("CreditsSeen", 1);
-            GameCenterAI.CheckAchievement("CreditsAch", "CreditsSeen", 1, "CREDITS_ACHIEVEMENT_ID");
+            GameCenterAI.CheckAchievement("CreditsAch", "CreditsSeen", 1, GPGSIds.achievement_who_made_this);
         }
 
         CreditsPanel.SetActive(true);
@@ -355,7 +356,7 @@ public class Menu : MonoBehaviour {
         else if (shared)
         {
             shared = false;
-            GameCenterAI.CheckAchievement("SharedAch", "Shared", 1, "SHARED_ACHIEVEMENT_ID");
+            GameCenterAI.CheckAchievement("SharedAch", "Shared", 1, GPGSIds.achievement_social);
         }
     }
 
