@@ -24,7 +24,7 @@ public static class Program
             }
             catch (Exception e)
             {
-                Console.WriteLine("Error: " + e.Message);
+                Console.WriteLine("Error: " + (e.InnerException ?? e).Message);
             }
             Console.WriteLine(Print());
         }
@@ -134,8 +134,8 @@ public static class Program
         if (Application.loadedLevelName == "game" && Game.GameField != null)
             s.Append(Board());
         foreach (var lvl in Player.Objects.Select(o => o.GetComponent<Lvl>()).Where(l => l != null))
-            s.Append($"{lvl.value,3} {lvl.GetComponent<UISprite>().spriteName,-16}{new string('*', new[] { lvl.star1, lvl.star2, lvl.star3 }.Select((g, i) => g.activeSelf ? i + 1 : 0).Max())}"
-                + (lvl.value % 5 == 0 ? "\n" : " "));
+            s.Append($"{lvl.value + " " + lvl.GetComponent<UISprite>().spriteName + new string('*', new[] { lvl.star1, lvl.star2, lvl.star3 }.Select((g, i) => g.activeSelf ? i + 1 : 0).Max()),-23}"
+                + (lvl.value % 5 == 0 ? "\n" : ""));
         return s.ToString();
     }
 
@@ -156,7 +156,7 @@ public static class Program
             }
             s.Append('\n');
             if (i + 1 < n)
-                s.Append(string.Concat(Enumerable.Range(0, n).Select(j => (At(i, j).down.gameObject.activeSelf || At(i + 1, j).up.gameObject.activeSelf ? "  |" : "   ") + " "))).Append('\n');
+                s.Append(string.Concat(Enumerable.Range(0, n).Select(j => At(i, j).down.gameObject.activeSelf || At(i + 1, j).up.gameObject.activeSelf ? "  | " : "    ")).TrimEnd()).Append('\n');
         }
         return s.ToString();
     }

@@ -137,7 +137,6 @@ public static class Scenes
         game.CellPrefab = cell;
 
         Store(game, main);
-        Panel(game, "FogPanel", main, false);
         var complete = Panel(game, "CompletePanel", main, true).transform;
         Label(game, "completeLbl", complete);
         for (var i = 1; i <= 3; i++)
@@ -153,6 +152,7 @@ public static class Scenes
     /// <summary>The store panel of the map, level and game screens, with the rewarded-hint panel.</summary>
     static void Store(MonoBehaviour screen, Transform main)
     {
+        Panel(screen, "FogPanel", main, false);
         var store = Panel(screen, "StorePanel", main, true).transform;
         for (var i = 1; i <= 4; i++)
             Label(screen, "store" + i, store);

@@ -271,6 +271,7 @@ public class Cell : MonoBehaviour
 
 			Game.CooUsed.RemoveAt(Game.CooUsed.Count-1);
 			Game.LettersUsed.RemoveAt(Game.LettersUsed.Count-1);
+			Game.cPath.midPoints.RemoveAt(Game.cPath.midPoints.Count-1);
 		}
 	}
 	

@@ -656,6 +656,8 @@ public class Game : MonoBehaviour
                             point = new Point(Paths[i].startPoint.X, Paths[i].startPoint.Y);
                             DeletePath(point);
                             UpdatePathCount();
+                            // DeletePath removed this entry, so the next route now sits at i.
+                            i--;
                         }
                     }
 
