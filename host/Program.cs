@@ -60,11 +60,13 @@ public static class Program
                 Player.Broadcast("OnApplicationPause", words[0] == "pause");
                 break;
             case "level":
+                Uncovered("level");
                 var lvl = Player.Objects.Select(o => o.GetComponent<Lvl>()).FirstOrDefault(l => l != null && l.value == int.Parse(words[1]));
                 if (lvl == null || !lvl.GetComponent<BoxCollider>().enabled) throw new InvalidOperationException("level " + words[1] + " can't be tapped");
                 lvl.OnPlay();
                 break;
             case "path":
+                Uncovered("path");
                 var cells = words.Skip(1).Select(w => w.Split(',').Select(int.Parse).ToArray()).Select(p => Game.GameField[p[0], p[1]]).ToList();
                 cells[0].SendMessage("OnPress", true);
                 cells.Skip(1).ToList().ForEach(c => c.SendMessage("OnDragOver"));
@@ -89,10 +91,22 @@ public static class Program
         {
             var m = target.GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));
             if (m == null) continue;
+            var panel = Scenes.Panels.FirstOrDefault(p => p == button?.transform.parent.gameObject || Scenes.Places.TryGetValue(method, out var name) && p.name == name);
+            if (panel != null && !Visible(panel))
+                throw new InvalidOperationException(method + ": " + panel.name + " is not open");
+            if (panel == null && target == Scenes.Screen)
+                Uncovered(method);
             m.Invoke(target, arg == null ? null : new[] { Convert.ChangeType(arg, m.GetParameters()[0].ParameterType) });
             return;
         }
         throw new InvalidOperationException("unknown command: " + method);
+    }
+
+    /// <summary>The main panel's buttons and board lie under the fog and the credits while they are up.</summary>
+    static void Uncovered(string what)
+    {
+        var cover = Scenes.Panels.FirstOrDefault(p => (p.name == "FogPanel" || p.name == "CreditsPanel") && Visible(p));
+        if (cover != null) throw new InvalidOperationException(what + ": covered by " + cover.name);
     }
 
     /// <summary>A camera with UIViewport between two screen points, printed after a frame.</summary>
@@ -133,9 +147,10 @@ public static class Program
         s.Append("panels: " + string.Join(", ", Scenes.Panels.Where(Visible).Select(p => p.name)) + "\n");
         if (Application.loadedLevelName == "game" && Game.GameField != null)
             s.Append(Board());
-        foreach (var lvl in Player.Objects.Select(o => o.GetComponent<Lvl>()).Where(l => l != null))
-            s.Append($"{lvl.value + " " + lvl.GetComponent<UISprite>().spriteName + new string('*', new[] { lvl.star1, lvl.star2, lvl.star3 }.Select((g, i) => g.activeSelf ? i + 1 : 0).Max()),-23}"
-                + (lvl.value % 5 == 0 ? "\n" : ""));
+        var items = Player.Objects.Select(o => o.GetComponent<Lvl>()).Where(l => l != null).Select(l => $"{l.value} {l.GetComponent<UISprite>().spriteName}"
+            + new string('*', new[] { l.star1, l.star2, l.star3 }.Select((g, i) => g.activeSelf ? i + 1 : 0).Max())).ToList();
+        for (var i = 0; i < items.Count; i += 5)
+            s.Append(string.Concat(items.Skip(i).Take(5).Select(t => t.PadRight(23))).TrimEnd()).Append('\n');
         return s.ToString();
     }
 

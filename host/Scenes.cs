@@ -14,6 +14,16 @@ public static class Scenes
     public static readonly List<GameObject> Panels = new List<GameObject>();
     public static readonly Dictionary<string, GameObject> Buttons = new Dictionary<string, GameObject>();
 
+    /// <summary>The panel each button sits on; the others sit on the main panel, under the fog.</summary>
+    public static readonly Dictionary<string, string> Places = new Dictionary<string, string>
+    {
+        { "OnSound", "StgPanel" }, { "OnMusic", "StgPanel" }, { "OnSettingsClose", "StgPanel" }, { "OnOkDaily", "DailyPanel" },
+        { "OnRateOk", "RatePanel" }, { "OnRateLater", "RatePanel" }, { "OnRateNever", "RatePanel" }, { "OnCloseCredits", "CreditsPanel" },
+        { "OnCloseStore", "StorePanel" }, { "OnGetFreeHint", "StorePanel" }, { "OnGet10Hints", "StorePanel" }, { "OnGet25Hints", "StorePanel" },
+        { "OnCloseRewarded", "HintRewardedPanel" }, { "OnNext", "CompletePanel" }, { "OnPlayAgain", "CompletePanel" },
+        { "OnOkStep1", "Step1" }, { "OnOkStep3", "Step3" }, { "OnOkStep5", "Step5" }, { "OnOkStep6", "Step6" },
+    };
+
     public static void Register()
     {
         Player.AddScene("menu", () => Build<Menu>(BuildMenu));
