@@ -85,8 +85,8 @@ public static class Program
     /// <summary>A button: a public method of the screen's component, else of Main.</summary>
     static void Press(string method, string arg)
     {
-        if (Scenes.Buttons.TryGetValue(method, out var button) && !button.GetComponent<BoxCollider>().enabled)
-            throw new InvalidOperationException(method + ": the button is switched off");
+        if (Scenes.Buttons.TryGetValue(method, out var button) && (!Visible(button) || !button.GetComponent<BoxCollider>().enabled))
+            throw new InvalidOperationException(method + ": the button is hidden or switched off");
         foreach (MonoBehaviour target in new MonoBehaviour[] { Scenes.Screen, Scenes.Main })
         {
             var m = target.GetType().GetMethods().FirstOrDefault(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1));

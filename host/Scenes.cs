@@ -125,6 +125,8 @@ public static class Scenes
         foreach (var field in new[] { "sizeLabel", "levelLabel", "pathsLbl", "pathCountLabel", "movesLbl", "moveCountLabel" })
             Label(game, field, main);
         game.hintBtn = Sprite("hintBtn", main, "btn_hint").gameObject;
+        game.hintBtn.AddComponent<BoxCollider>();
+        Buttons["OnHintMode"] = game.hintBtn;
         Label(game, "hintCountLbl", game.hintBtn.transform);
         game.GameFieldPanel = Obj("GameFieldPanel", main);
         game.Colors = new Color[10];

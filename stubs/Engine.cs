@@ -263,8 +263,6 @@ namespace UnityEngine
         }
 
         public Transform root => parent == null ? this : parent.root;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public Vector3 position => parent == null ? localPosition
             : parent.position + new Vector3(localPosition.x * parent.lossyScale.x, localPosition.y * parent.lossyScale.y, localPosition.z * parent.lossyScale.z);

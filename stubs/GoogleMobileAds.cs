@@ -57,8 +57,6 @@ namespace GoogleMobileAds.Api
         {
         }
 
-        public event EventHandler<EventArgs> OnAdClosed;
-
         public void LoadAd(AdRequest request) => loaded = true;
 
         public bool IsLoaded() => loaded;
@@ -68,9 +66,6 @@ namespace GoogleMobileAds.Api
             if (!loaded) return;
             loaded = false;
             Console.WriteLine("Ads: interstitial shown");
-            Player.Later(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
         }
-
-        public void Destroy() => loaded = false;
     }
 }

@@ -59,7 +59,6 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id;
-        public ProductType type;
     }
 
     public class ProductMetadata
@@ -72,7 +71,6 @@ namespace UnityEngine.Purchasing
     {
         public ProductDefinition definition;
         public ProductMetadata metadata = new ProductMetadata();
-        public bool availableToPurchase = true;
     }
 
     public class ProductCollection
@@ -94,7 +92,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.all.Add(new Product { definition = new ProductDefinition { id = id, type = type } });
+            products.all.Add(new Product { definition = new ProductDefinition { id = id } });
             return this;
         }
     }
