@@ -35,6 +35,11 @@ public class Admob : MonoBehaviour
         RewardBasedVideoAd.Instance.OnAdClosed += HandleVideoClosed;
 
         RequestRewardedVideo();
+
+        if (!NoAd)
+        {
+            RequestInterstitial();
+        }
     }
 
     public void RequestInterstitial()
@@ -44,7 +49,8 @@ public class Admob : MonoBehaviour
     }
 
     /// <summary>
-    /// Shown only when loaded; the time shown is what Game and the other screens count 3 minutes from.
+    /// Shown only when loaded, then the next one is loaded; the time shown is what Game and the
+    /// other screens count 3 minutes from.
     /// </summary>
     public void ShowInterstitial()
     {
@@ -52,6 +58,7 @@ public class Admob : MonoBehaviour
         {
             interstitial.Show();
             Game.lastAdTime = DateTime.Now;
+            RequestInterstitial();
         }
     }
 
