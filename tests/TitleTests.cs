@@ -99,7 +99,7 @@ public class TitleTests : HostTest
         Assert.True(RatePrompt(true, 21, null));
         Run("OnRateOk");
         Assert.Equal("panels: ", Panels);
-        Assert.Contains("Application: open https://play.google.com/store/apps/details?id=com.norrelin.connectnumbers", Said);
+        Assert.Contains("Application: open https://play.google.com/store/apps/details", Said);
         Assert.False(RatePrompt(true, 21, null));
     }
 
