@@ -88,15 +88,14 @@ namespace UnityEngine
                     Call(b, "Start");
                 }
             foreach (var b in Behaviours(true))
-                if (b.gameObject.Alive) Call(b, "Update");
+                Call(b, "Update");
             foreach (var c in coroutines.ToList())
-                if (!c.owner.gameObject.Alive) coroutines.Remove(c);
-                else if (c.Ready) c.Step();
+                if (c.Ready) c.Step();
             var calls = later.ToList();
             later.Clear();
             calls.ForEach(a => a());
             foreach (var b in Behaviours(true))
-                if (b.gameObject.Alive) Call(b, "LateUpdate");
+                Call(b, "LateUpdate");
             Input.keys.Clear();
             if (pendingLoad != null)
             {
