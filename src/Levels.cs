@@ -49,7 +49,7 @@ public class Levels : MonoBehaviour {
         starsLabel.text = Map.GetStarsCount(Levels.Diff) + "/" + ((Levels.Diff == Difficulty.Classic5 ? Map.Classic5Count :
             Levels.Diff == Difficulty.Classic6 ? Map.Classic6Count : Map.Classic7Count) * 3);
 
-        hintLabel.text = PlayerPrefs.GetInt("Hints").ToString();
+        UpdateHintsCount();
 
         Admob.UpdateVideoReadySprite();
 

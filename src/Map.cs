@@ -43,7 +43,7 @@ public class Map : MonoBehaviour {
         starsLabel.text = GetStarsCount(Difficulty.Classic5) + GetStarsCount(Difficulty.Classic6) + GetStarsCount(Difficulty.Classic7)
             + "/" + ((Map.Classic5Count + Map.Classic6Count + Map.Classic7Count) * 3);
 
-        hintLabel.text = PlayerPrefs.GetInt("Hints").ToString();
+        UpdateHintsCount();
 
         Admob.UpdateVideoReadySprite();
 
