@@ -757,7 +757,7 @@ public class Game : MonoBehaviour
             // An interstitial is shown when this is the fourth or later completion since the last
             // one, or when lastAdTime is more than 3 minutes old. lastAdTime is never set in this
             // class.
-            if (adDone >= 4 || lastAdTime.AddMinutes(3).AddSeconds(0) < DateTime.Now) {
+            if (adDone >= 4 || lastAdTime.AddMinutes(3) < DateTime.Now) {
                 yield return new WaitForSeconds(0f);
                 Admob.instance.ShowInterstitial();
                 adDone = 0;

@@ -63,7 +63,7 @@ public class Levels : MonoBehaviour {
         // passed since Game.lastAdTime.
         if (!Admob.NoAd)
         {
-            if (Game.lastAdTime.AddMinutes(3).AddSeconds(0) < System.DateTime.Now)
+            if (Game.lastAdTime.AddMinutes(3) < System.DateTime.Now)
             {
                 Admob.instance.ShowInterstitial();
                 Game.adDone = 0;
@@ -106,7 +106,7 @@ public class Levels : MonoBehaviour {
                 break;
             }
 
-			GameObject obj = GameObject.Instantiate(LvlItemPrefab) as GameObject;
+			GameObject obj = GameObject.Instantiate(LvlItemPrefab);
             if (i < 25)
             {
                 obj.transform.parent = this.Grid1.transform;

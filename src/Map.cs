@@ -55,7 +55,7 @@ public class Map : MonoBehaviour {
 
         if (!Admob.NoAd)
         {
-            if (Game.lastAdTime.AddMinutes(3).AddSeconds(0) < System.DateTime.Now)
+            if (Game.lastAdTime.AddMinutes(3) < System.DateTime.Now)
             {
                 Admob.instance.ShowInterstitial();
                 Game.adDone = 0;

@@ -166,7 +166,7 @@ public class Menu : MonoBehaviour {
 
         if (!Admob.NoAd)
         {
-            if (Game.lastAdTime.AddMinutes(3).AddSeconds(0) < System.DateTime.Now) 
+            if (Game.lastAdTime.AddMinutes(3) < System.DateTime.Now) 
             {
                 Admob.instance.ShowInterstitial();
                 Game.adDone = 0;
