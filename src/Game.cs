@@ -214,10 +214,10 @@ public class Game : MonoBehaviour
         GameFieldSolution = new int[FieldSize,FieldSize];
 
         // Смещение игрового поля для центрирования
-        var ofset = 0f;
+        var centerOffset = 0f;
 
         // Разброс точек
-        var offset = 66.8f;
+        var cellSpacing = 66.8f;
 
         // На сколько скалировать префаб
         var scale = CellPrefab.transform.localScale.x;
@@ -225,9 +225,9 @@ public class Game : MonoBehaviour
         // Centres the grid: odd sizes shift by whole cell steps, even sizes by half steps. With
         // spacing 66.8, a 5x5 field shifts by 2*66.8 = 133.6, a 6x6 by 5*33.4 = 167.
         if (FieldSize%2==1) {
-            ofset = GetCofOdd(FieldSize)*offset;
+            centerOffset = GetCofOdd(FieldSize)*cellSpacing;
         } else {
-            ofset = GetCofEven(FieldSize)*(offset/2);
+            centerOffset = GetCofEven(FieldSize)*(cellSpacing/2);
         }
 
         var cDelay = 0.2f;
@@ -238,7 +238,7 @@ public class Game : MonoBehaviour
                 cell.transform.parent = GameFieldPanel.transform;
                 // Rows go downward (y falls as i grows) and columns go right; the extra 20 lifts
                 // the whole grid slightly above centre.
-                cell.transform.localPosition = new Vector3((j*offset) - ofset, (i*offset*-1) + ofset + 20f, 0f);
+                cell.transform.localPosition = new Vector3((j*cellSpacing) - centerOffset, (i*cellSpacing*-1) + centerOffset + 20f, 0f);
                 cell.transform.localScale = new Vector3(scale, scale);
 
                 // Fade-in runs only when there is no save to restore for this level; a restored

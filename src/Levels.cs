@@ -98,8 +98,8 @@ public class Levels : MonoBehaviour {
         // item stays parented at the scene root.
         for (int i = 0; i < 100; i++)
 		{
-			// The resource path is Levels/<name>/<number>-<level>. For example, level 3 of a
-			// difficulty with enum value 5 would be "Levels/Classic5/5-3".
+			// The resource path is Levels/<name>/<number>-<level>. For example, level 3 of
+			// Classic5, whose enum value is 1, is "Levels/Classic5/1-3".
 			TextAsset data = Resources.Load("Levels/" + Diff.ToString() + "/" + ((int)Diff) + "-" + (i+1)) as TextAsset;
             if(data == null)
             {
@@ -133,12 +133,12 @@ public class Levels : MonoBehaviour {
             {
                 // A missing or zero star value still shows one star, because any completed level
                 // is drawn with at least one.
-                int sts = PlayerPrefs.GetInt(Levels.Diff + "lvl" + (i + 1));
-                if (sts <= 1)
+                int stars = PlayerPrefs.GetInt(Levels.Diff + "lvl" + (i + 1));
+                if (stars <= 1)
                 {
                     obj.GetComponent<Lvl>().star1.SetActive(true);
                 }
-                else if(sts == 2)
+                else if(stars == 2)
                 {
                     obj.GetComponent<Lvl>().star2.SetActive(true);
                 }
