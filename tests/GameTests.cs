@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>The game screen and the rules its jobs rest on.</summary>
+/// <summary>The game screen and the rules it rests on.</summary>
 public class GameTests : HostTest
 {
     static Game G => Screen<Game>();
